@@ -252,6 +252,7 @@ public class GameManager : MonoBehaviour
         if (Level_4.interactable)
         {
             Playing_Level_4 = true;
+            Level_4_Finished = true;
             Level_4.interactable = false;
             Map_Canvas.renderMode = RenderMode.WorldSpace;
             Is_In_Battle = true;
@@ -330,14 +331,14 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts one Enemies_Play per living enemy; they run side by side, each adding one to
-    /// Turn_Count and walking the whole list.
+    /// Starts one Enemies_Play while an enemy lives; it adds one to Turn_Count and walks the whole
+    /// list.
     /// </summary>
     public void Play_Enemy_Turn()
     {
         Clear_Dead_Enemies();
 
-        for (int i = 0; i < Current_Enemies.Count; i++)
+        if (Current_Enemies.Count > 0)
         {
             StartCoroutine(Enemies_Play());
         }

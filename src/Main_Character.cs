@@ -316,9 +316,7 @@ public class Main_Character : MonoBehaviour,IDamageable
             Hit_Chanse += 5;
             Basic_Attack_Damage += 5;
         }
-        // The same level flag as the block above grants a second, separate bonus, so finishing
-        // level 3-1 applies both.
-        if (gameManager.Level_3_1_Finished && fourth_given == false)
+        if (gameManager.Level_3_2_Finished && fourth_given == false)
         {
             fourth_given = true;
             Max_HP += 75;
@@ -350,14 +348,10 @@ public class Main_Character : MonoBehaviour,IDamageable
     }
 
     public void Update_On_Turn_Pass() {
-        // These calls already clamp to the maximums; the raw additions that follow add the regen a
-        // second time before the hard caps of 100 stamina and 5 mana. For example, stamina at 90
-        // with regen 5 goes to 95, then to 100.
+        // These calls already clamp to the maximums, before the hard caps of 100 stamina and 5 mana.
         Rechieve_HP(HP_Regen);
         Rechieve_MANA(Mana_Regen);
         Rechieve_STAMINA(Stamina_Regen);
-        Current_Stamina += Stamina_Regen;
-        Current_Mana += Mana_Regen;
 
         if (Current_HP >= Max_HP) 
         {
