@@ -10,9 +10,9 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public const float frameTime = 0.02f;
+        public const double frameTime = 0.02;
         public static int frameCount { get; private set; }
-        public static double time => frameCount * (double)frameTime;
+        public static double time => frameCount * frameTime;
 
         internal static readonly List<GameObject> scene = new List<GameObject>();
         static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
