@@ -19,7 +19,6 @@ public static class Commands
     {
         var words = line.Trim().Split(' ', 2);
         var argument = words.Length > 1 ? words[1].Trim() : "";
-        var numbers = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         switch (words[0])
         {
             case "click":
@@ -35,6 +34,7 @@ public static class Commands
                 Engine.PressKey();
                 break;
             case "select":
+                var numbers = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (numbers.Length == 2 && int.TryParse(numbers[0], out var value) && int.TryParse(numbers[1], out var placeholderValue))
                 {
                     GameObject.Find("Dropdown").GetComponent<TMP_Dropdown>().value = value;
