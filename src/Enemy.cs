@@ -48,8 +48,8 @@ public class Enemy : MonoBehaviour, IDamageable
 
         StartCoroutine(Play_Rechieve_Damage_Animation());
 
-        // HP is clamped to zero here and then raised by HP_Regen below, so a killing blow still
-        // leaves HP_Regen showing until the object is destroyed.
+        // HP is clamped to zero here; a killing blow gets no regen below, so 0 shows until the
+        // object is destroyed.
         if (Current_HP < 0)
         {
             Current_HP = 0;
@@ -68,9 +68,11 @@ public class Enemy : MonoBehaviour, IDamageable
         if (Current_HP <= 0) {
             Destroy(this.gameObject, 3f);
         }
-            // Regen is applied on every hit, dead or not, and after the damage, so a hit of 10 on
-            // an enemy with 10 regen leaves HP unchanged.
+        // Regen is applied on every hit that leaves the enemy alive, after the damage, so a hit
+        // of 10 on an enemy with 10 regen leaves HP unchanged.
+        if (Current_HP > 0) {
             Current_HP += HP_Regen;
+        }
 
         if (Current_HP > Max_HP) {
             Current_HP = Max_HP;

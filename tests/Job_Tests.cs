@@ -236,6 +236,8 @@ public class Job_Tests
         Player.Basic_Attack_Damage = 100;
         Run("click Skill_1_Button");
         Assert.True(Game.Is_In_Battle);
+        // A killing blow brings no regen.
+        Assert.All(Game.Current_Enemies, enemy => Assert.Equal(0, enemy.Current_HP));
 
         Run("wait 3.5");
         Assert.Empty(Game.Current_Enemies);
