@@ -66,6 +66,7 @@ public class GameManager : MonoBehaviour
     [SerializeField] bool Playing_Level_3_1;
     [SerializeField] bool Playing_Level_3_2;
     [SerializeField] bool Playing_Level_4;
+    bool listeners_added;
 
 
 
@@ -113,23 +114,29 @@ public class GameManager : MonoBehaviour
         // ENTERS LEVELS AS WELL AS SENDING WHICH AUDIO CLIP SHOULD BE PLAYED
         Open_Levels_According_to_the_Level_Finish();
 
-        // A button raises onClick only while interactable, and each Initlize method checks
-        // interactable again.
-        Level_1.onClick.AddListener(Initlize_Level_1);
-        Level_2_1.onClick.AddListener(Iniitlize_Level_2_1);
-        Level_2_2.onClick.AddListener(Iniitlize_Level_2_2);
-        Level_3_1.onClick.AddListener(Iniitlize_Level_3_1);
-        Level_3_2.onClick.AddListener(Iniitlize_Level_3_2);
-        Level_4.onClick.AddListener(Iniitlize_Level_4)   ;
+        // The listeners are added once, on the first Update, guarded by the flag so repeated
+        // frames do not stack duplicate handlers.
+        if (!listeners_added)
+        {
+            listeners_added = true;
+            // A button raises onClick only while interactable, and each Initlize method checks
+            // interactable again.
+            Level_1.onClick.AddListener(Initlize_Level_1);
+            Level_2_1.onClick.AddListener(Iniitlize_Level_2_1);
+            Level_2_2.onClick.AddListener(Iniitlize_Level_2_2);
+            Level_3_1.onClick.AddListener(Iniitlize_Level_3_1);
+            Level_3_2.onClick.AddListener(Iniitlize_Level_3_2);
+            Level_4.onClick.AddListener(Iniitlize_Level_4)   ;
 
-        // These are added after the level listeners, so they run after them and the battle music
-        // replaces the map music that Clear_Dead_Enemies starts on an empty list.
-        Level_1.onClick.AddListener(Open_War_Sound);
-        Level_2_1.onClick.AddListener(Open_War_Sound);
-        Level_2_2.onClick.AddListener(Open_War_Sound);
-        Level_3_1.onClick.AddListener(Open_War_Sound);
-        Level_3_2.onClick.AddListener(Open_War_Sound);
-        Level_4.onClick.AddListener(Open_Boss_Sound);
+            // These are added after the level listeners, so they run after them and the battle music
+            // replaces the map music that Clear_Dead_Enemies starts on an empty list.
+            Level_1.onClick.AddListener(Open_War_Sound);
+            Level_2_1.onClick.AddListener(Open_War_Sound);
+            Level_2_2.onClick.AddListener(Open_War_Sound);
+            Level_3_1.onClick.AddListener(Open_War_Sound);
+            Level_3_2.onClick.AddListener(Open_War_Sound);
+            Level_4.onClick.AddListener(Open_Boss_Sound);
+        }
 
     }
 
