@@ -74,6 +74,11 @@ public class Main_Character : MonoBehaviour,IDamageable
         gameManager.Turn_Pass_Event.AddListener(Update_On_Turn_Pass);
     }
 
+    void OnDestroy()
+    {
+        gameManager.Turn_Pass_Event.RemoveListener(Update_On_Turn_Pass);
+    }
+
     public void Basic_Attack() {
         gameManager.Clear_Dead_Enemies();
         // Every action checks both the turn flag and the battle flag before doing anything, and

@@ -111,10 +111,12 @@ namespace UnityEngine
         {
             if (target is null || target.destroyed) return;
             target.destroyed = true;
+            if (target is MonoBehaviour behaviour) Call(behaviour, "OnDestroy");
             if (target is GameObject gameObject)
             {
                 foreach (var child in gameObject.transform.children.ToList()) DestroyNow(child.gameObject);
                 foreach (var component in gameObject.components) component.destroyed = true;
+                foreach (var script in gameObject.components.OfType<MonoBehaviour>()) Call(script, "OnDestroy");
                 gameObject.transform.parent = null;
                 scene.Remove(gameObject);
             }
