@@ -89,7 +89,7 @@ public class Enemy : MonoBehaviour, IDamageable
     {
         GetComponent<Animator>().SetTrigger("Attacking");
         StartCoroutine(Play_Attack_Sound());
-        Main_Character Player = GameObject.Find("Player").GetComponent<Main_Character>() as Main_Character;
+        Main_Character Player = GameObject.Find("Player").GetComponent<Main_Character>();
         // Range(1, 100) on ints yields 1 to 99 and the test is strict, so a Hit_Chanse of 60 hits
         // on rolls 1 to 59, which is 59 in 99.
         Hit_Chanse_Calculation_Random = UnityEngine.Random.Range(1, 100);
